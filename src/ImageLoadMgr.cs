@@ -121,6 +121,13 @@ public class ImageLoadMgr : MonoBehaviour
             ShowLoadingUI(true);
             for (int i = 0; i < arrayPath.Length; i++)
             {
+                // Checked on the picked name: the cleaning below would strip the Hangul first.
+                if (Util.CheckKorean(Path.GetFileNameWithoutExtension(arrayPath[i])))
+                {
+                    ToastMessage.Instance.ShowMessage(MessageCategory.Error, "Cannot load if the file name is Korean.", 3f, "", "", null);
+                    continue;
+                }
+
                 string path = illegalPathChecker.Replace(arrayPath[i], string.Empty);
                 var newTarget = new ImageTarget()
                 {
@@ -130,12 +137,6 @@ public class ImageLoadMgr : MonoBehaviour
                     rawimage = SystemIOFileLoad(path),
                     heatmap = new Heatmap()
                 };
-
-                if (Util.CheckKorean(newTarget.fileName))
-                {
-                    ToastMessage.Instance.ShowMessage(MessageCategory.Error, "Cannot load if the file name is Korean.", 3f, "", "", null);
-                    continue;
-                }
 
                 // Load only non-existing files
                 var allowedToAdd = true;

@@ -93,7 +93,7 @@ public class QRGenerateMgr : MonoBehaviour
         var item = Instantiate(prefabQRGenerate, groupQRItem.transform);
         // Removing the row from the binding list first renumbers the remaining rows; then the
         // object is destroyed.
-        item.CreateQRTarget(GetNextNameForGeneratorList(index), size, onDeleted: () =>
+        item.CreateQRTarget(GetNextNameForGeneratorList(index), size, action: () =>
        {
            qrGenerateItems.Remove(item);
            Destroy(item.gameObject);

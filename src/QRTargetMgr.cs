@@ -4,7 +4,6 @@ using System.Linq;
 using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
-using Ookii.Dialogs;
 using TMPro;
 using System;
 

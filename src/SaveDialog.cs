@@ -1,5 +1,4 @@
 using Microsoft.Win32;
-using Ookii.Dialogs;
 using System;
 using TMPro;
 using UnityEngine;

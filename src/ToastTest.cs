@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using RemoteSupprot;
 
 /// <summary>
 /// Debug-only driver: keys H, J, K and L each show one sample toast of a different category, so the
