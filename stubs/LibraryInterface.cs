@@ -6,7 +6,6 @@ using System;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
-using System.Text;
 using QRCoder;
 using UnityEngine;
 
@@ -204,7 +203,7 @@ namespace Cyvitra
         {
             try
             {
-                File.WriteAllText(Path.Combine(folder, targetName + ".txt"), "name " + targetName + "\n" + body, Encoding.UTF8);
+                File.WriteAllText(Path.Combine(folder, targetName + ".txt"), "name " + targetName + "\n" + body);
                 return true;
             }
             catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is ArgumentException || e is NotSupportedException)

@@ -40,9 +40,14 @@ namespace UnityEngine
             if (root.Live) Activate(root);
         }
 
-        /// <summary>Empties the scene and restarts the clock.</summary>
+        /// <summary>Destroys the whole scene at once and restarts the clock.</summary>
         public static void Reset()
         {
+            foreach (var g in roots.SelectMany(r => Tree(r, true)).ToList())
+            {
+                g.destroyed = true;
+                g.components.ForEach(c => c.destroyed = true);
+            }
             roots.Clear();
             coroutines.Clear();
             pendingDestroy.Clear();

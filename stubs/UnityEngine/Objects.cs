@@ -25,8 +25,10 @@ namespace UnityEngine
         public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent);
         public static void Destroy(Object obj) => Engine.Destroy(obj);
-        public static T FindObjectOfType<T>() where T : Object =>
-            Engine.LiveObjects().SelectMany(g => g.components).OfType<T>().FirstOrDefault();
+        public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
+
+        public static Object FindObjectOfType(Type type) =>
+            Engine.LiveObjects().SelectMany(g => g.components).FirstOrDefault(type.IsInstanceOfType);
     }
 
     public sealed class GameObject : Object
