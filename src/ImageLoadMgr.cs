@@ -87,7 +87,7 @@ public class ImageLoadMgr : MonoBehaviour
     public void Init()
     {
         // Removes rows from any earlier session before a new file pick.
-        foreach (ImageProperty imageProperty in contentParent.GetComponentsInChildren<ImageProperty>())
+        foreach (ImageProperty imageProperty in contentParent.GetComponentsInChildren<ImageProperty>(true))
         {
             Destroy(imageProperty.gameObject);
         }

@@ -111,7 +111,7 @@ public class QRGenerateMgr : MonoBehaviour
         // stale rows from counting as name clashes.
         qrGenerateItems.Clear();
 
-        var destroyItems = groupQRItem.GetComponentsInChildren<QRGenerate>();
+        var destroyItems = groupQRItem.GetComponentsInChildren<QRGenerate>(true);
         foreach (var item in destroyItems)
         {
             Destroy(item.gameObject);
