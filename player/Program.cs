@@ -186,6 +186,7 @@ public static class Program
     static void Call(string target, string args)
     {
         int dot = target.LastIndexOf('.');
+        if (dot < 0) throw new ArgumentException("call takes T.Method");
         var obj = Resolve(target.Substring(0, dot));
         var name = target.Substring(dot + 1);
         var words = args.Length == 0 ? new string[0] : args.Split(' ');

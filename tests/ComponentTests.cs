@@ -43,11 +43,13 @@ public class ComponentTests : IDisposable
     static void Pointer<T>(GameObject go, Action<T, PointerEventData> send) where T : IEventSystemHandler =>
         EventSystem.Send<T>(go, h => send(h, new PointerEventData(null)));
 
+    static readonly Color Clear = new Color(0, 0, 0, 0);
+
     static ChangeGraphicColor Looks(GameObject go)
     {
         var looks = go.AddComponent<ChangeGraphicColor>();
         looks.graphic = go.GetComponent<Image>() ?? go.AddComponent<Image>();
-        (looks.active, looks.enter, looks.exit, looks.disable) = (Color.white, Color.red, Color.black, Color.clear);
+        (looks.active, looks.enter, looks.exit, looks.disable) = (Color.white, Color.red, Color.black, Clear);
         return looks;
     }
 
@@ -81,9 +83,9 @@ public class ComponentTests : IDisposable
         Assert.Equal(Color.black, color.graphic.color);
 
         controller.isInteractable = false;
-        Assert.Equal((Color.clear, sprites.disable, false), (color.graphic.color, sprites.graphic.sprite, shown.graphic.activeSelf));
+        Assert.Equal((Clear, sprites.disable, false), (color.graphic.color, sprites.graphic.sprite, shown.graphic.activeSelf));
         Pointer<IPointerEnterHandler>(a, (h, e) => h.OnPointerEnter(e));
-        Assert.Equal(Color.clear, color.graphic.color);
+        Assert.Equal(Clear, color.graphic.color);
         controller.ignoreInteractable = true;
         Assert.True(controller.isInteractable);
     }

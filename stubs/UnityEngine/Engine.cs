@@ -26,8 +26,7 @@ namespace UnityEngine
         static readonly List<Object> pendingDestroy = new List<Object>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
-        /// <summary>Frames run since the last reset.</summary>
-        public static int FrameCount { get; private set; }
+        static int FrameCount;
 
         /// <summary>An object outside the scene, as a prefab is: it gets no Awake, Update or Find.</summary>
         public static GameObject NewPrefab(string name) => new GameObject(name, false);
@@ -87,7 +86,7 @@ namespace UnityEngine
                     mb.awoken = true;
                     Call(mb, "Awake");
                 }
-                if (mb.isEnabled && !mb.destroyed && mb.gameObject.Live) Call(mb, "OnEnable");
+                if (!mb.destroyed && mb.gameObject.Live) Call(mb, "OnEnable");
             }
         }
 
@@ -101,7 +100,7 @@ namespace UnityEngine
             foreach (var mb in Tree(go, false).SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList())
             {
                 StopCoroutines(mb);
-                if (mb.awoken && mb.isEnabled) Call(mb, "OnDisable");
+                if (mb.awoken) Call(mb, "OnDisable");
             }
         }
 
@@ -154,7 +153,7 @@ namespace UnityEngine
                 if (c is MonoBehaviour mb)
                 {
                     StopCoroutines(mb);
-                    if (mb.awoken && mb.isEnabled && mb.gameObject.Live) Call(mb, "OnDisable");
+                    if (mb.awoken && mb.gameObject.Live) Call(mb, "OnDisable");
                     if (mb.awoken) Call(mb, "OnDestroy");
                 }
                 c.gameObject.components.Remove(c);
@@ -226,12 +225,12 @@ namespace UnityEngine
         {
             FrameCount++;
             Time.time = FrameCount / 60f;
-            foreach (var mb in LiveBehaviours().Where(b => b.isEnabled && !b.started))
+            foreach (var mb in LiveBehaviours().Where(b => !b.started))
             {
                 mb.started = true;
                 Call(mb, "Start");
             }
-            foreach (var mb in LiveBehaviours().Where(b => b.isEnabled && b.started))
+            foreach (var mb in LiveBehaviours().Where(b => b.started))
             {
                 if (!mb.destroyed && mb.gameObject.Live) Call(mb, "Update");
             }
@@ -240,7 +239,7 @@ namespace UnityEngine
                 if (co.steppedFrame < FrameCount && (co.waitingOn == null || co.waitingOn is WaitForSeconds && co.resumeAt <= Time.time)) Step(co);
             }
             GUI.labels.Clear();
-            foreach (var mb in LiveBehaviours().Where(b => b.isEnabled)) Call(mb, "OnGUI");
+            foreach (var mb in LiveBehaviours()) Call(mb, "OnGUI");
             foreach (var co in coroutines.ToList())
             {
                 if (co.waitingOn is WaitForEndOfFrame) Step(co);
@@ -289,7 +288,6 @@ namespace UnityEngine
             foreach (var c in source.components.Skip(1))
             {
                 var cc = (Component)Activator.CreateInstance(c.GetType(), true);
-                if (c is Behaviour b) ((Behaviour)cc).isEnabled = b.isEnabled;
                 copy.Attach(cc);
                 map[c] = cc;
             }

@@ -14,7 +14,6 @@ namespace UnityEngine.Events
     {
         protected readonly List<Delegate> listeners = new List<Delegate>();
         public void RemoveAllListeners() => listeners.Clear();
-        public int ListenerCount => listeners.Count;
     }
 
     [Serializable]
@@ -57,7 +56,7 @@ namespace UnityEngine.EventSystems
             if (target == null || !target.activeInHierarchy) return;
             foreach (var handler in target.GetComponents<T>())
             {
-                if (handler is Behaviour b && (!b.enabled || b == null)) continue;
+                if (handler is Component c && c == null) continue;
                 try
                 {
                     call(handler);

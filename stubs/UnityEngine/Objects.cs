@@ -37,8 +37,6 @@ namespace UnityEngine
         internal bool rootInScene;
         internal bool active = true;
 
-        public GameObject() : this("New Game Object") { }
-
         /// <summary>A new object stands at the root of the scene, as in the engine.</summary>
         public GameObject(string name) : this(name, true) { }
 
@@ -133,8 +131,6 @@ namespace UnityEngine
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays) => Engine.Reparent(this, p);
 
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
         public int GetSiblingIndex() => parentTransform == null ? 0 : parentTransform.children.IndexOf(this);
 
         /// <summary>Finds a child by name, or by a path of names separated by '/'.</summary>
@@ -188,20 +184,6 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        internal bool isEnabled = true;
-
-        public bool enabled
-        {
-            get => isEnabled;
-            set
-            {
-                if (value == isEnabled) return;
-                var mb = this as MonoBehaviour;
-                if (!value && mb != null && mb.awoken && gameObject.Live) Engine.Call(mb, "OnDisable");
-                isEnabled = value;
-                if (value && mb != null && gameObject.Live) Engine.Wake(new[] { mb });
-            }
-        }
     }
 
     public class MonoBehaviour : Behaviour

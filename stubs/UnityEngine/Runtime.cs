@@ -17,10 +17,11 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None, Backspace, Tab, Return, Escape, Space, Delete,
+        None,
         A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
         UpArrow, DownArrow, RightArrow, LeftArrow,
-        RightShift, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt
+        RightShift, LeftShift, RightControl, LeftControl,
+        Mouse0, Mouse1, Mouse2
     }
 
     public static class Input
@@ -30,11 +31,10 @@ namespace UnityEngine
         static float wheel;
 
         public static Vector3 mousePosition { get; set; }
-        public static bool mouseButtonHeld { get; set; }
 
         public static bool GetKey(KeyCode key) => held.Contains(key) || pressed.Contains(key);
         public static bool GetKeyDown(KeyCode key) => pressed.Contains(key);
-        public static bool GetMouseButton(int button) => button == 0 && mouseButtonHeld;
+        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static float GetAxis(string axis) => axis == "Mouse ScrollWheel" ? wheel : 0;
 
         /// <summary>The key is down for the next frame only.</summary>
@@ -104,7 +104,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
-        public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
         public static void LogError(object message) => Console.WriteLine("Error: " + message);
         public static void LogException(Exception e) => Console.WriteLine("Exception: " + e);
     }

@@ -8,7 +8,7 @@ using System.Runtime.InteropServices;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
+    public enum TextureFormat { RGB24 = 3 }
     public enum TextureWrapMode { Repeat, Clamp }
 
     public class Texture : Object

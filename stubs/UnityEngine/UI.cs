@@ -29,8 +29,7 @@ namespace UnityEngine.UI
     {
         [SerializeField] private bool m_Interactable = true;
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
-        public bool IsInteractable() => m_Interactable && isActiveAndEnabled;
-        protected bool isActiveAndEnabled => enabled && gameObject.activeInHierarchy;
+        public bool IsInteractable() => m_Interactable && gameObject.activeInHierarchy;
     }
 
     public class Button : Selectable, IPointerClickHandler
@@ -66,8 +65,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public void SetIsOnWithoutNotify(bool value) => m_IsOn = value;
-
         public void OnPointerClick(PointerEventData eventData)
         {
             if (IsInteractable()) isOn = !isOn;
@@ -77,12 +74,11 @@ namespace UnityEngine.UI
     public class ScrollRect : MonoBehaviour, IScrollHandler
     {
         public RectTransform content;
-        public float scrollSensitivity = 1;
 
         /// <summary>Moves the content by the wheel: turning up shows what is above.</summary>
         public virtual void OnScroll(PointerEventData data)
         {
-            if (content != null) content.anchoredPosition += new Vector2(data.scrollDelta.x, -data.scrollDelta.y) * scrollSensitivity;
+            if (content != null) content.anchoredPosition += new Vector2(data.scrollDelta.x, -data.scrollDelta.y);
         }
     }
 
