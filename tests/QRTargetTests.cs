@@ -142,6 +142,7 @@ public class QRTargetTests : PlayerTests
     {
         var pdfs = Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "PDF"));
         var before = pdfs.GetFiles("*.pdf").Select(f => f.Name).ToList();
+        var started = DateTime.Now;
         Generate(1);
         var output = Type("type QRTargetMgr.inputField_TargetWidth 5", "click QRTargetMgr.buttonPropertyChange", "click QRTargetMgr.btnPrint", "show QRPrintMgr.printDialog");
         var dropdown = Find<PrinterDevices>().GetComponentInChildren<TMPro.TMP_Dropdown>();
@@ -153,9 +154,14 @@ public class QRTargetTests : PlayerTests
         Assert.Contains("Error: error : size is 0", output);
         Assert.Contains("\"QR code target printing is complete.\"", output);
 
+        // CUPS-PDF writes the file in the background: it is done once its size stays the same.
         FileInfo pdf = null;
-        for (int i = 0; i < 100 && pdf == null; i++, Thread.Sleep(200)) pdf = pdfs.GetFiles("*.pdf").FirstOrDefault(f => !before.Contains(f.Name) && f.Length > 0);
-        Thread.Sleep(500);
+        for (long size = -1; pdf == null || pdf.Length == 0 || pdf.Length != size; Thread.Sleep(300))
+        {
+            size = pdf?.Length ?? -1;
+            pdf = pdfs.GetFiles("*.pdf").FirstOrDefault(f => !before.Contains(f.Name));
+            Assert.True(DateTime.Now - started < TimeSpan.FromSeconds(30), "no PDF printed");
+        }
         Assert.Single(pdfs.GetFiles("*.pdf"), f => !before.Contains(f.Name));
         Process.Start(new ProcessStartInfo("pdftoppm", $"-r 254 -gray -png -singlefile \"{pdf.FullName}\" \"{Path.Combine(Dir, "page")}\"") { UseShellExecute = false }).WaitForExit();
         using (var page = new Bitmap(Path.Combine(Dir, "page.png")))
