@@ -220,7 +220,7 @@ public class QRTargetMgr : MonoBehaviour
         });
         popupQRImage.onClick.AddListener(() =>
         {
-            ShowPopupImage(Singleton<TrainerMgr>.Instance.FlipTexture(qrImage.texture as Texture2D, true));
+            ShowPopupImage(qrImage.texture == null ? null : Singleton<TrainerMgr>.Instance.FlipTexture(qrImage.texture as Texture2D, true));
         });
         buttonFolder.onClick.AddListener(() =>
         {

@@ -114,12 +114,10 @@ public class QRTargetTests : PlayerTests
     [Fact]
     public void PopupShowsTheCodeUprightAndSquare()
     {
-        Start("click MainPanel.btnQRTrainer", "click QRTargetMgr.popupQRImage");
-        var view = Find<PopupImageView>().transform.Find("viewObject/ScrollView/content/imageView");
-        Assert.Null(view.GetComponentInChildren<RawImage>(true).texture);
+        Assert.Contains("\"No QR code selected\"", Start("click MainPanel.btnQRTrainer", "click QRTargetMgr.popupQRImage", "show ToastMessage"));
         Generate(1);
         Type("click QRTargetMgr.popupQRImage");
-        view = Find<PopupImageView>().transform.Find("viewObject/ScrollView/content/imageView");
+        var view = Find<PopupImageView>().transform.Find("viewObject/ScrollView/content/imageView");
         Assert.Equal(new UnityEngine.Vector2(604, 604), ((UnityEngine.RectTransform)view).sizeDelta);
         var png = ((UnityEngine.Texture2D)view.GetComponentInChildren<RawImage>().texture).EncodeToPNG();
         Assert.True(Upright(new Bitmap(new MemoryStream(png))));
