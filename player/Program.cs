@@ -77,8 +77,9 @@ public static class Program
                 EventSystem.Send<IPointerExitHandler>(go, h => h.OnPointerExit(data));
                 break;
             case "hover":
-                Input.mousePosition = Object(target).transform.position;
-                EventSystem.Send<IPointerEnterHandler>(Object(target), h => h.OnPointerEnter(new PointerEventData(null)));
+                var hovered = Object(target);
+                Input.mousePosition = hovered.transform.position;
+                EventSystem.Send<IPointerEnterHandler>(hovered, h => h.OnPointerEnter(new PointerEventData(null)));
                 break;
             case "leave":
                 EventSystem.Send<IPointerExitHandler>(Object(target), h => h.OnPointerExit(new PointerEventData(null)));
