@@ -162,6 +162,7 @@ public class ImageTargetMgr : MonoBehaviour
             selectAll = true;
             foreach (var item in targetItemLists)
             {
+                if (item.toggle.isOn) selectTargetLists.Add(item);
                 item.toggle.isOn = true;
             }
             selectAll = false;

@@ -213,7 +213,7 @@ public class QRGenerateMgr : MonoBehaviour
             if (Util.CheckTargetName(target.targetInfo.targetName) is string errorMsg)
             {
                 ToastMessage.Instance.ShowMessage(MessageCategory.Error, errorMsg, 3f, "");
-                break;
+                return;
             }
 
             target.qrcode = GenerateQR(target);

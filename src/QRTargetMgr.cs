@@ -129,6 +129,7 @@ public class QRTargetMgr : MonoBehaviour
             selectAll = true;
             foreach (var targetItem in targetItemLists)
             {
+                if (targetItem.toggle.isOn) selectTargetLists.Add(targetItem);
                 targetItem.toggle.isOn = true;
             }
             selectAll = false;
@@ -379,6 +380,7 @@ public class QRTargetMgr : MonoBehaviour
         selectTargetLists.Clear();
         // Rebuilding the list gives the remaining items positions that match qrTargets again.
         SetQRTarget();
+        UnSelectTarget();
     }
 
     void ChangeProperty(QRTarget target)

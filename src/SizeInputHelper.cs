@@ -15,7 +15,7 @@ public static class SizeInputHelper
 
     /// <summary>
     /// While either field changes, the other follows so that height = width / ratio. At the end of an edit
-    /// the value is brought into the size range and both fields are rewritten.
+    /// the value is brought into the range that keeps both sizes within bounds, and both fields are rewritten.
     /// </summary>
     public static void AddRatioListeners(TMP_InputField width, TMP_InputField height, float ratio)
     {
@@ -35,23 +35,25 @@ public static class SizeInputHelper
         });
         width.onEndEdit.AddListener(text =>
         {
-            float value = Clamp(text);
+            float value = Clamp(text, ratio);
             Rewrite(width, height, value, value / ratio);
         });
         height.onEndEdit.AddListener(text =>
         {
-            float value = Clamp(text);
+            float value = Clamp(text, 1 / ratio);
             Rewrite(width, height, value * ratio, value);
         });
     }
 
     /// <summary>
-    /// Text that is not a number counts as 0, so it becomes Commons.minSize.
+    /// Keeps the edited size and the other size, size / ratio, within Commons.minSize and Commons.maxSize.
+    /// Text that is not a number counts as 0, so it becomes the lowest size allowed.
     /// </summary>
-    private static float Clamp(string text)
+    private static float Clamp(string text, float ratio)
     {
         float.TryParse(text, out float value);
-        return UnityEngine.Mathf.Clamp(value, Commons.minSize, Commons.maxSize);
+        return UnityEngine.Mathf.Clamp(value, UnityEngine.Mathf.Max(Commons.minSize, Commons.minSize * ratio),
+            UnityEngine.Mathf.Min(Commons.maxSize, Commons.maxSize * ratio));
     }
 
     private static void Rewrite(TMP_InputField width, TMP_InputField height, float widthValue, float heightValue)

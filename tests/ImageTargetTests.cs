@@ -69,8 +69,8 @@ public class ImageTargetTests : PlayerTests
             "click ImageLoadMgr.imageProperties[1].buttonDelete", "type ImageLoadMgr.imageProperties[0].inputTargetWidth 20");
         Assert.Equal(new[] { "Shelf_001", "Shelf_003" }, Rows.Select(r => r.inputTargetName.text));
         Assert.Equal("15", Rows[0].inputTargetHeight.text);
-        Type("type ImageLoadMgr.imageProperties[1].inputTargetHeight 0");
-        Assert.Equal(new[] { "0.05", "0.1" }, new[] { Rows[1].inputTargetWidth.text, Rows[1].inputTargetHeight.text });
+        Type("type ImageLoadMgr.imageProperties[1].inputTargetHeight 0", "type ImageLoadMgr.imageProperties[0].inputTargetHeight 10000");
+        Assert.Equal(new[] { "10000", "7500", "0.1", "0.2" }, Rows.SelectMany(r => new[] { r.inputTargetWidth.text, r.inputTargetHeight.text }));
 
         var field = Rows[1].inputTargetName;
         field.text = "Shelf_001";
@@ -142,7 +142,7 @@ public class ImageTargetTests : PlayerTests
         Assert.Equal(new[] { "ImageTarget_002" }, Names);
         Type("click ImageTargetMgr.targetItemLists[0].toggle");
         Assert.False(Enabled("btnDelete") || Enabled("btnEditDelete"));
-        Type("click ImageTargetMgr.targetItemLists[0].toggle", "click ImageTargetMgr.btnEditDelete");
+        Type("click ImageTargetMgr.targetItemLists[0].toggle", "click ImageTargetMgr.btnEditSelectAll", "click ImageTargetMgr.btnEditDelete");
         Assert.Empty(Names);
         Assert.False(Enabled("btnEditDeleteAll"));
     }

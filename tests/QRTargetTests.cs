@@ -73,6 +73,8 @@ public class QRTargetTests : PlayerTests
         Generator.GetComponentInChildren<QRGenerate>().inputTargetName.text = "no good";
         Get<Button>(Generator, "btnGenerate").onClick.Invoke();
         Assert.Contains(Commons.NameFormatNotice, Type("show ToastMessage"));
+        Assert.True(Get<UnityEngine.GameObject>(Generator, "QRGeneratorPanel").activeSelf);
+        Assert.Equal(new[] { "QRTarget_001", "QRTarget_002" }, Names);
     }
 
     [Fact]
@@ -85,9 +87,11 @@ public class QRTargetTests : PlayerTests
         Assert.Equal("QRTarget_001", Targets.selectedQRTarget.targetInfo.targetName);
         Type("click QRTargetMgr.targetItemLists[1].toggle", "click QRTargetMgr.btnEditDelete");
         Assert.Equal(new[] { "QRTarget_001", "QRTarget_003" }, Names);
+        Assert.True(Get<UnityEngine.GameObject>(Targets, "labelSelectTarget").activeSelf && Targets.selectedQRTarget == null);
+        Assert.False(Enabled("btnDelete") || Enabled("btnEditDelete"));
         Type("click QRTargetMgr.targetItemLists[0].toggle", "click QRTargetMgr.targetItemLists[0].toggle");
         Assert.False(Enabled("btnDelete") || Enabled("btnEditDelete"));
-        Type("click QRTargetMgr.btnEditSelectAll", "click QRTargetMgr.btnDelete");
+        Type("click QRTargetMgr.targetItemLists[0].toggle", "click QRTargetMgr.btnEditSelectAll", "click QRTargetMgr.btnDelete");
         Assert.Empty(Names);
         Generate(2);
         Type("click QRTargetMgr.btnEditDeleteAll");
