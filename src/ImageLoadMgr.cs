@@ -26,9 +26,10 @@ public class ImageLoadMgr : MonoBehaviour
     List<ImageProperty> imageProperties = new List<ImageProperty>();
 
     /// <summary>
-    /// Removes every character outside printable ASCII (space to tilde) from the chosen paths.
+    /// Removes control characters, which no path holds, from the chosen paths. Other letters, such as
+    /// "é", are kept, so the path still names the chosen file.
     /// </summary>
-    System.Text.RegularExpressions.Regex illegalPathChecker = new System.Text.RegularExpressions.Regex("[^ -~]+");
+    System.Text.RegularExpressions.Regex illegalPathChecker = new System.Text.RegularExpressions.Regex("\\p{Cc}+");
 
     [SerializeField] private TextMeshProUGUI labelLoaded;
 
@@ -93,6 +94,11 @@ public class ImageLoadMgr : MonoBehaviour
         }
 
         imageProperties.Clear();
+        // The textures of an earlier pick that was not added are no longer shown anywhere.
+        foreach (ImageTarget target in loadImageTargets.Except(existingTargets))
+        {
+            Destroy(target.rawimage);
+        }
         loadImageTargets.Clear();
     }
 
@@ -121,7 +127,7 @@ public class ImageLoadMgr : MonoBehaviour
             ShowLoadingUI(true);
             for (int i = 0; i < arrayPath.Length; i++)
             {
-                // Checked on the picked name: the cleaning below would strip the Hangul first.
+                // Checked before the file is read, so a refused picture loads no texture.
                 if (Util.CheckKorean(Path.GetFileNameWithoutExtension(arrayPath[i])))
                 {
                     ToastMessage.Instance.ShowMessage(MessageCategory.Error, "Cannot load if the file name is Korean.", 3f, "", "", null);
@@ -152,6 +158,7 @@ public class ImageLoadMgr : MonoBehaviour
                 if (!allowedToAdd)
                 {
                     ToastMessage.Instance.ShowMessage(MessageCategory.Error, "Image \"" + Path.GetFileName(newTarget.filePath) + "\" already loaded.", 5f, "", "", null);
+                    Destroy(newTarget.rawimage);
                     continue;
                 }
                 loadImageTargets.Add(newTarget);
@@ -162,6 +169,7 @@ public class ImageLoadMgr : MonoBehaviour
                 newProperty.SetImageProperty(newTarget, () =>
                 {
                     loadImageTargets.Remove(newTarget);
+                    Destroy(newTarget.rawimage);
                     imageProperties.Remove(newProperty);
                     Destroy(newProperty.gameObject);
                 }, GetNextNameForGeneratorList(1));

@@ -364,12 +364,12 @@ public class ImageTargetMgr : MonoBehaviour
 
     private void Update()
     {
-        if (inputNavigation.isFocused)
+        if (inputNavigation.isFocused && imageTargets.Count > 0)
         {
             if (Input.GetKeyDown(KeyCode.LeftArrow) || Input.GetKeyDown(KeyCode.UpArrow))
             {
-                // Arrow keys step only while the navigation field has focus, and they stop at the
-                // first and last targets.
+                // Arrow keys step only while the navigation field has focus and targets are listed,
+                // and they stop at the first and last targets.
                 if (index != 0)
                 {
                     ChangeImage(false);
@@ -473,9 +473,10 @@ public class ImageTargetMgr : MonoBehaviour
         selectedImageTarget = imageTargets[index];
         rawimage.ratioTexture = selectedImageTarget.rawimage;
 
-        // The bar is hidden first so a target without a heat map doesn't keep the previous
-        // target's bar.
+        // The bar and the heat map are cleared first so a target without a heat map doesn't keep the
+        // previous target's.
         scoreBarHeatmap.SetActive(false);
+        heatmap.ratioTexture = null;
         if (selectedImageTarget.heatmap != null && selectedImageTarget.heatmap.heatmap != null)
         {
             heatmap.ratioTexture = selectedImageTarget.heatmap.heatmap;

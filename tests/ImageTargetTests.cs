@@ -59,6 +59,9 @@ public class ImageTargetTests : PlayerTests
         Type("click ImageLoadMgr.buttonCancel", "click ImageTargetMgr.btnLoad", "", "wait 0.1");
         Assert.Empty(Rows);
         Assert.Equal(new[] { "ImageTarget_001" }, Names);
+
+        Type("click ImageTargetMgr.btnLoad", Picture("café.png", 10, 10, (x, y) => Color.Red), "wait 0.1");
+        Assert.Equal(new[] { "café" }, Rows.Select(r => Get<TextMeshProUGUI>(r, "fileName").text));
     }
 
     [Fact]
@@ -132,6 +135,7 @@ public class ImageTargetTests : PlayerTests
         Type("click ImageTargetMgr.btnEditDeleteAll");
         Assert.True(Get<UnityEngine.GameObject>(Targets, "objectNoImage").activeSelf);
         Assert.Null(Shown());
+        Assert.DoesNotContain("Exception", Type("focus ImageTargetMgr.inputNavigation", "key LeftArrow", "key RightArrow"));
     }
 
     [Fact]
@@ -190,6 +194,8 @@ public class ImageTargetTests : PlayerTests
         Type("click ImageTargetMgr.btnTraining", "click ImageTrainingMgr.btnCancel", "wait 0.1");
         Assert.NotNull(Targets.imageTargets[0].heatmap.heatmap);
         Assert.Null(Targets.imageTargets[1].heatmap.heatmap);
+        Type("click ImageTargetMgr.btnEditSelectAll", "type ImageTargetMgr.inputNavigation 1", "type ImageTargetMgr.inputNavigation 2");
+        Assert.Null(Get<AspectRatioImageView>(Targets, "heatmap").ratioTexture);
 
         File.Delete(tall);
         var output = Type("click ImageTargetMgr.btnTraining", "wait 0.1", "show ImageTrainingMgr.panelTraining");
