@@ -86,6 +86,13 @@ public class PrinterDevices : MonoBehaviour
             return;
         }
 
+        // Index 0 is the "None" entry, which names no printer.
+        if (dropdown.value == 0)
+        {
+            Debug.LogError("error : no printer selected");
+            return;
+        }
+
         pDoc.PrinterSettings.PrinterName = dropdown.options[dropdown.value].text;
         // The old handler is removed first, so each job draws only once, with the latest texture
         // and size.
@@ -134,6 +141,8 @@ public class PrinterDevices : MonoBehaviour
             // 10 to 60 mm and the line spans 9.5 to 60.5 mm.
             e.Graphics.DrawRectangle(pen, 9.5f, 9.5f, size + 1, size + 1);
             e.Graphics.DrawImage(image, new System.Drawing.RectangleF(10, 10, size, size));
+            pen.Dispose();
+            image.Dispose();
         };
         pDoc.PrintPage += printPageHandler;
 

@@ -149,7 +149,10 @@ public class QRTargetTests : PlayerTests
         var output = Type("type QRTargetMgr.inputField_TargetWidth 5", "click QRTargetMgr.buttonPropertyChange", "click QRTargetMgr.btnPrint", "show QRPrintMgr.printDialog");
         var dropdown = Find<PrinterDevices>().GetComponentInChildren<TMPro.TMP_Dropdown>();
         Assert.Equal("None", dropdown.options[0].text);
-        Assert.Contains("dropdown <" + new System.Drawing.Printing.PrinterSettings().PrinterName + ">", output);
+        var printer = new System.Drawing.Printing.PrinterSettings().PrinterName;
+        Assert.Contains("dropdown <" + printer + ">", output);
+        output = Type("type PrinterDevices.dropdown None", "click QRPrintMgr.btnPrint", "click QRTargetMgr.btnPrint", "type PrinterDevices.dropdown " + printer);
+        Assert.Contains("Error: error : no printer selected", output);
 
         Targets.qrTargets.Add(new QRTarget { targetInfo = new TargetInfo { targetName = "Zero" }, qrcode = Targets.qrTargets[0].qrcode });
         output = Type("click QRPrintMgr.btnPrint", "show ToastMessage");
