@@ -35,6 +35,7 @@ public class DropdownUIController : SelectableUIController
         {
             // Destroy control if not TMP_Dropdown
             Destroy(this);
+            return;
         }
 
         dropdown = (TMP_Dropdown)selector;

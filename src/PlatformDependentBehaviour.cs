@@ -16,8 +16,11 @@ public class PlatformDependentBehaviour : MonoBehaviour
 
     void Awake()
     {
-        // Only the Windows flag is read here.
-        if(Windows)
+        // The action runs when a flag matches the platform the app runs on.
+        if((UnityEditor && Application.isEditor)
+            || (Windows && Application.platform == RuntimePlatform.WindowsPlayer)
+            || (Linux && Application.platform == RuntimePlatform.LinuxPlayer)
+            || (iOS && Application.platform == RuntimePlatform.IPhonePlayer))
         {
             DoAction();
         }

@@ -17,10 +17,12 @@ public class SaveDialog : MonoBehaviour
     private float percent;
 
     /// <summary>
-    /// Resets progress to zero and shows the dialog; callback runs when cancel is clicked.
+    /// Resets progress to zero and shows the dialog; callback runs when cancel is clicked, in place of
+    /// the callback of an earlier save.
     /// </summary>
     public void StartSaving(string text, Action callback = null)
     {
+        btnCancel.onClick.RemoveAllListeners();
         btnCancel.onClick.AddListener(() =>
         {
             callback?.Invoke();

@@ -275,14 +275,14 @@ public class ComponentTests : IDisposable
         var keep = Child(root, "keep").AddComponent<KeepSizeConstant>();
         keep.ScalingParent = root;
         var hide = Child(root, "hide").AddComponent<PlatformDependentBehaviour>();
-        (hide.Windows, hide.hide) = (true, true);
+        (hide.Linux, hide.hide) = (true, true);
         var remove = Child(root, "remove").AddComponent<PlatformDependentBehaviour>();
-        (remove.Windows, remove.remove) = (true, true);
+        (remove.Linux, remove.remove) = (true, true);
         int acted = 0;
         remove.actions = new UnityEngine.Events.UnityEvent();
         remove.actions.AddListener(() => acted++);
-        var linux = Child(root, "linux").AddComponent<PlatformDependentBehaviour>();
-        (linux.Linux, linux.hide) = (true, true);
+        var windows = Child(root, "windows").AddComponent<PlatformDependentBehaviour>();
+        (windows.Windows, windows.UnityEditor, windows.iOS, windows.hide) = (true, true, true, true);
         var title = Child(root, "title").AddComponent<TitleMenuAdjuster>();
         ((RectTransform)title.transform).anchoredPosition = new Vector2(30, 40);
         var item = Child(root, "item").AddComponent<TrackImageItem>();
@@ -305,7 +305,7 @@ public class ComponentTests : IDisposable
         }
 
         Assert.Equal(new Vector3(0.5f, 0.25f, 1), keep.transform.localScale);
-        Assert.Equal((false, true, true, 1), (hide.gameObject.activeSelf, remove == null, linux.gameObject.activeSelf, acted));
+        Assert.Equal((false, true, true, 1), (hide.gameObject.activeSelf, remove == null, windows.gameObject.activeSelf, acted));
         Assert.Equal(Vector2.zero, ((RectTransform)title.transform).anchoredPosition);
         Assert.Equal("OpenURL file:////pictures/a.png", output.ToString().Trim());
         Assert.Equal(new[] { "   60 FPS" }, GUI.Labels);

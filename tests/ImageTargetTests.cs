@@ -234,5 +234,11 @@ public class ImageTargetTests : PlayerTests
 
         output = Type("click ImageTargetMgr.btnSave", Path.Combine(Dir, "missing"), "wait 0.1", "show ToastMessage");
         Assert.Contains("\"Saving failed\"", output);
+
+        int first = 0, second = 0;
+        Singleton<TrainerMgr>.Instance.saveDialog.StartSaving("Saving...", () => first++);
+        Singleton<TrainerMgr>.Instance.saveDialog.StartSaving("Saving...", () => second++);
+        Type("click SaveDialog.btnCancel");
+        Assert.Equal((0, 1), (first, second));
     }
 }

@@ -108,8 +108,15 @@ namespace UnityEngine
         public static void LogException(Exception e) => Console.WriteLine("Exception: " + e);
     }
 
+    public enum RuntimePlatform { WindowsPlayer, LinuxPlayer, IPhonePlayer }
+
     public static class Application
     {
+        /// <summary>The start is a player, never the editor; its platform is the system it runs on.</summary>
+        public static bool isEditor => false;
+        public static RuntimePlatform platform =>
+            Environment.OSVersion.Platform == PlatformID.Win32NT ? RuntimePlatform.WindowsPlayer : RuntimePlatform.LinuxPlayer;
+
         /// <summary>Raised by Quit; the start ends when it hears it.</summary>
         public static event Action quitting;
 

@@ -336,7 +336,7 @@ namespace Make.Tween
 
         public void RotationTo(Vector3 to)
         {
-            MakeExtension.ClampToAngle(to);
+            to = MakeExtension.ClampToAngle(to);
             
             // The target is the current Euler angles plus the offset.
             UpdateTo(this.transform, "localRotation", this.transform.localRotation, this.transform.localRotation.eulerAngles + to);
