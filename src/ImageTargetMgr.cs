@@ -359,6 +359,7 @@ public class ImageTargetMgr : MonoBehaviour
             UnSelectTarget();
             objectNoImage.SetActive(true);
             btnEditDeleteAll.GetComponent<SelectableUIController>().isInteractable = false;
+            btnTraining.GetComponent<SelectableUIController>().isInteractable = false;
         }
     }
 

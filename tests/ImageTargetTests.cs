@@ -148,7 +148,7 @@ public class ImageTargetTests : PlayerTests
         Assert.False(Enabled("btnDelete") || Enabled("btnEditDelete"));
         Type("click ImageTargetMgr.targetItemLists[0].toggle", "click ImageTargetMgr.btnEditSelectAll", "click ImageTargetMgr.btnEditDelete");
         Assert.Empty(Names);
-        Assert.False(Enabled("btnEditDeleteAll"));
+        Assert.False(Enabled("btnEditDeleteAll") || Enabled("btnTraining"));
     }
 
     [Fact]
